@@ -106,11 +106,12 @@ namespace MWinDesktopUtility
                 status.ConnectionSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
                 IAsyncResult result = status.ConnectionSocket.BeginConnect(ep, null, null);
-                // Returning true only means the attempt finished within 3 seconds; EndConnect is
-                // not called, so a refused connection can still report status 1.
+                // Returning true only means the attempt finished within 3 seconds; EndConnect
+                // throws when it was refused.
                 if (result.AsyncWaitHandle.WaitOne(3000, true))
                 {
                     // Check for connection in the next 3000 mills
+                    status.ConnectionSocket.EndConnect(result);
                     status.ConnectionStatus = 1;
                 }
                 else
@@ -124,6 +125,7 @@ namespace MWinDesktopUtility
             }
             catch (Exception)
             {
+                status.ConnectionSocket = null;
                 status.ConnectionMessage = "Connection Error";
                 status.ConnectionStatus = 0;
             }

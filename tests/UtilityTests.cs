@@ -27,6 +27,7 @@ namespace Tests
             Assert.Equal("AB\u007D\u0001\u0004", Utility.AddCheckSumEOT("AB", true));
             // "ZZK" sums to 0xFF, so its checksum 0x01 is escaped as 0x01 0x01.
             Assert.Equal("ZZK\u0001\u0001\u0001\u0004", Utility.AddCheckSumEOT("ZZK", true));
+            Assert.Equal(new byte[] { 0x10, 0xEE, 0x01, 0x01, 0x01, 0x01, 0x04 }, Utility.AddCheckSumEOT(new byte[] { 0x10, 0xEE, 0x01 }, true));
         }
 
         [Fact]
@@ -38,6 +39,9 @@ namespace Tests
             Assert.True(Utility.ValidateCheckSum(Utility.AddCheckSumEOT("Hello", true), out length, true));
             Assert.Equal(5, length);
             Assert.True(Utility.ValidateCheckSum(Utility.AddCheckSumEOT("ZZK", true), out length, true));
+            Assert.Equal(3, length);
+            // A last data byte of 0x01 is no escape when the checksum is not 0x01.
+            Assert.True(Utility.ValidateCheckSum(Utility.AddCheckSumEOT("AB\u0001", true), out length, true));
             Assert.Equal(3, length);
 
             byte[] changed = Utility.AddCheckSumEOT(new byte[] { 0x10, 0x20 }, true);

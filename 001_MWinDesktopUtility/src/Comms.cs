@@ -116,8 +116,8 @@ namespace MWinDesktopUtility
                 }
                 else
                 {
-                    // The socket is dropped without being closed, and the pending connect is left
-                    // running.
+                    // Closing the socket also ends the pending connect.
+                    status.ConnectionSocket.Close();
                     status.ConnectionSocket = null;
                     status.ConnectionMessage = "Connection Error";
                     status.ConnectionStatus = 0;
@@ -125,6 +125,7 @@ namespace MWinDesktopUtility
             }
             catch (Exception)
             {
+                status.ConnectionSocket?.Close();
                 status.ConnectionSocket = null;
                 status.ConnectionMessage = "Connection Error";
                 status.ConnectionStatus = 0;

@@ -69,7 +69,7 @@ namespace MWinUtilsLib
                 response.Length = messageBuffer[2] << 8;
                 response.Length |= messageBuffer[3] & 0xFF;
 
-                if(messageBuffer.Length >= (response.Length + 7))
+                if((response.Length >= 3) && (messageBuffer.Length >= (response.Length + 7)))
                 {
                     response.Version = messageBuffer[4];
                     response.MessagePayloadFormat = (MMessagePayloadFormat) messageBuffer[5];

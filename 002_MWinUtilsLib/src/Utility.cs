@@ -45,7 +45,7 @@ namespace MWinUtilsLib
             byte chkSum = 0;
             for (int i = 0; i < length; i++)
             {
-                chkSum = (byte)(chkSum + ((byte)data[i]));
+                chkSum = (byte)(chkSum + GetBytesFromString(data[i].ToString())[0]);
             }
 
             return (byte)(~(chkSum) + 1);
@@ -70,11 +70,14 @@ namespace MWinUtilsLib
 
             if (binarySupport)
             {
-                newData = new byte[count + 3];
+                // If checksum is 0x01 add 0x01 byte to escape it.
+                int escape = (chksum == 0x01) ? 1 : 0;
+                newData = new byte[count + escape + 3];
                 data.CopyTo(newData, 0);
                 newData[count] = (byte)chksum;
-                newData[count + 1] = 0x01;
-                newData[count + 2] = 0x04;
+                newData[count + escape] = (byte)chksum;
+                newData[count + escape + 1] = 0x01;
+                newData[count + escape + 2] = 0x04;
             }
             else
             {
@@ -174,7 +177,7 @@ namespace MWinUtilsLib
                     {
                         validatedDataLength = i - 2;
 
-                        if (((validatedDataLength - 1) > 1) && (data[validatedDataLength - 1] == 1))
+                        if (((validatedDataLength - 1) > 1) && (data[validatedDataLength - 1] == 1) && (data[validatedDataLength] == 1))
                         {
                             data[validatedDataLength - 1] = data[validatedDataLength];
                             validatedDataLength = validatedDataLength - 1;
@@ -370,11 +373,11 @@ namespace MWinUtilsLib
 
             char[] clistarr = CharList.ToCharArray();
             var result = new Stack<char>();
-            while (input != 0)
+            do
             {
                 result.Push(clistarr[input % 36]);
                 input /= 36;
-            }
+            } while (input != 0);
             return new string(result.ToArray());
         }
 

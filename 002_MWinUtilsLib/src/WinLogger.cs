@@ -52,7 +52,7 @@ namespace MWinUtilsLib
             }
             else
             {
-                fileMode = FileMode.CreateNew;
+                fileMode = FileMode.Append;
             }
             
             using (FileStream fs = new FileStream(FilePath, fileMode, FileSystemRights.AppendData, FileShare.Write, 4096, FileOptions.None))
@@ -60,7 +60,7 @@ namespace MWinUtilsLib
                 StreamWriter sw = new StreamWriter(fs);
 
                 sw.WriteLine("------" + logType.ToString() + "-----");
-                sw.WriteLine(DateTime.Now.ToString("dd-MMM-yyyy hh:mm:ss"));
+                sw.WriteLine(DateTime.Now.ToString("dd-MMM-yyyy HH:mm:ss"));
                 sw.WriteLine(message);
                 sw.WriteLine();
 

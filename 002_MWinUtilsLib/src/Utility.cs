@@ -43,9 +43,10 @@ namespace MWinUtilsLib
         public static byte GetCheckSum(string data, int length)
         {
             byte chkSum = 0;
-            for (int i = 0; i < length; i++)
+            byte[] bytes = GetBytesFromString(data.Substring(0, length));
+            for (int i = 0; i < bytes.Length; i++)
             {
-                chkSum = (byte)(chkSum + GetBytesFromString(data[i].ToString())[0]);
+                chkSum = (byte)(chkSum + bytes[i]);
             }
 
             return (byte)(~(chkSum) + 1);

@@ -44,17 +44,9 @@ namespace MWinUtilsLib
 
         public static void Log(string message, LogType logType)
         {
-            //Check if file already exists
+            //Append creates the file when it does not exist yet
             FileMode fileMode = FileMode.Append;
-            if (File.Exists(FilePath))
-            {
-                fileMode = FileMode.Append;
-            }
-            else
-            {
-                fileMode = FileMode.Append;
-            }
-            
+
             using (FileStream fs = new FileStream(FilePath, fileMode, FileSystemRights.AppendData, FileShare.Write, 4096, FileOptions.None))
             {
                 StreamWriter sw = new StreamWriter(fs);

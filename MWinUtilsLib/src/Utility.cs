@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using System.Net.NetworkInformation;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 
 namespace MWinUtilsLib
@@ -67,7 +65,7 @@ namespace MWinUtilsLib
         {
             int count = data.Length;
             byte[] newData = null;
-            int chksum = GetCheckSum(data, data.Length);
+            byte chksum = GetCheckSum(data, data.Length);
 
             if (binarySupport)
             {
@@ -75,8 +73,8 @@ namespace MWinUtilsLib
                 int escape = (chksum == 0x01) ? 1 : 0;
                 newData = new byte[count + escape + 3];
                 data.CopyTo(newData, 0);
-                newData[count] = (byte)chksum;
-                newData[count + escape] = (byte)chksum;
+                newData[count] = chksum;
+                newData[count + escape] = chksum;
                 newData[count + escape + 1] = 0x01;
                 newData[count + escape + 2] = 0x04;
             }
@@ -84,7 +82,7 @@ namespace MWinUtilsLib
             {
                 newData = new byte[count + 2];
                 data.CopyTo(newData, 0);
-                newData[count] = (byte)chksum;
+                newData[count] = chksum;
                 newData[count + 1] = 0x04;
             }
 
@@ -99,7 +97,7 @@ namespace MWinUtilsLib
 
             buffer.Append(data);
 
-            int chkSum = GetCheckSum(data, data.Length);
+            byte chkSum = GetCheckSum(data, data.Length);
             int count = 0;
             if (binarySupport)
             {
@@ -113,7 +111,7 @@ namespace MWinUtilsLib
                 else
                 {
                     bufferData = new byte[3];
-                    bufferData[count++] = (byte) chkSum;
+                    bufferData[count++] = chkSum;
                 }
 
                 // append EOF 
@@ -125,7 +123,7 @@ namespace MWinUtilsLib
             else
             {
                 bufferData = new byte[2];
-                bufferData[0] = GetCheckSum(data, data.Length);
+                bufferData[0] = chkSum;
                 bufferData[1] = 0x04;
                 buffer.Append(GetStringFromBytes(bufferData, 0, 2));
             }
@@ -317,10 +315,9 @@ namespace MWinUtilsLib
             tDESAlgorithm.Padding = PaddingMode.PKCS7;
 
             ICryptoTransform cTransform = tDESAlgorithm.CreateDecryptor();
-            byte[] toEncryptArray = content;
             try
             {
-                src = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
+                src = cTransform.TransformFinalBlock(content, 0, content.Length);
             }
             finally
             {

@@ -45,9 +45,7 @@ namespace MWinUtilsLib
         public static void Log(string message, LogType logType)
         {
             //Append creates the file when it does not exist yet
-            FileMode fileMode = FileMode.Append;
-
-            using (FileStream fs = new FileStream(FilePath, fileMode, FileSystemRights.AppendData, FileShare.Write, 4096, FileOptions.None))
+            using (FileStream fs = new FileStream(FilePath, FileMode.Append, FileSystemRights.AppendData, FileShare.Write, 4096, FileOptions.None))
             {
                 StreamWriter sw = new StreamWriter(fs);
 
